@@ -11,7 +11,8 @@ namespace SimTargetExecutor
     {
         public FloatingWindow(string name)
         {
-           
+            InitializeComponent();
+            this.Text = name;
         }
 
         public override ContextMenu ContextMenu

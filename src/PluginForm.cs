@@ -118,6 +118,9 @@ namespace SimTargetExecutor
         /// </summary>
         public void ShowDisplayedTabs(TabPage selectThisTab)
         {
+            // Rebuilding the strip selects nothing: under Mono adding the first tab raises Selected,
+            // which would come back here without end.
+            this.mainTabControl.Selected -= new System.Windows.Forms.TabControlEventHandler(this.MainTabControl_Selected);
             this.mainTabControl.TabPages.Clear();
             for (int i = 0; i != this.AllTabs.Count;i++ )
             {
@@ -126,6 +129,7 @@ namespace SimTargetExecutor
                     this.mainTabControl.TabPages.Add(this.AllTabs[i]);
                 }
             }
+            this.mainTabControl.Selected += new System.Windows.Forms.TabControlEventHandler(this.MainTabControl_Selected);
             if (selectThisTab != null)
             {
                 this.mainTabControl.SelectedIndex = this.mainTabControl.TabPages.IndexOf(selectThisTab);
@@ -358,6 +362,7 @@ namespace SimTargetExecutor
                 if ((inData.state & (uint)UiItemState.BITMASK_REMOVEDITEM) != 0)
                 {
                     button.Remove();
+                    _uiButtons.Remove(button);
                 }
             }
 
@@ -553,7 +558,7 @@ namespace SimTargetExecutor
             // and the page keeps its state.
             if ((ret = page.Deactivate((uint)ResetType.BREW_RESET)) != 0)
             {
-                MessageBox.Show(string.Format("“重新设置 BREW 时出现错误 {0}”+ Environment.NewLine", ret), Application.ProductName);
+                MessageBox.Show(string.Format("“重新设置 BREW 时出现错误 {0}”" + Environment.NewLine, ret), Application.ProductName);
                 return;
             }
             this.Cursor = Cursors.WaitCursor;
@@ -652,7 +657,7 @@ namespace SimTargetExecutor
             }
             for (int i = 0; i != AllTabs.Count;i++ )
             {
-                if (AllTabs[i].Text == windowName)
+                if (AllTabs[i].Text == windowName || (windowName == "Settings" && AllTabs[i] == this.settingsTabPage))
                 {
                     UiItemDetailsPage.FromTabPage(AllTabs[i]).Activate();
                     FloatOrDockWindow(UiItemDetailsPage.FromTabPage(AllTabs[i]),true);
