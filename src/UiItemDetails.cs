@@ -95,9 +95,17 @@ namespace SimTargetExecutor
             return null;
         }
 
+        /// <summary>
+        /// The first item of type T that the core announced with eventId, or null.
+        /// </summary>
+        protected static T FromEventId<T>(uint eventId) where T : UiItemDetails
+        {
+            return Find<T>(item => item.ItemEventId == eventId);
+        }
+
         public static UiItemDetails FromEventId(uint eventId)
         {
-            return Find<UiItemDetails>(item => item.ItemEventId == eventId);
+            return FromEventId<UiItemDetails>(eventId);
         }
 
         public static bool IsSettingsPage(TabPage page)

@@ -20,7 +20,7 @@ namespace SimTargetExecutor
 
         public static new UiItemDetailsButton FromEventId(uint eventId)
         {
-            return Find<UiItemDetailsButton>(button => button.ItemEventId == eventId);
+            return FromEventId<UiItemDetailsButton>(eventId);
         }
     }
 }

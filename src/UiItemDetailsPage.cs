@@ -175,7 +175,7 @@ namespace SimTargetExecutor
         /// </summary>
         public static new UiItemDetailsPage FromEventId(uint eventId)
         {
-            return Find<UiItemDetailsPage>(item => item.ItemEventId == eventId);
+            return FromEventId<UiItemDetailsPage>(eventId);
         }
 
         #endregion
