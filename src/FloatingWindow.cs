@@ -34,25 +34,14 @@ namespace SimTargetExecutor
             }
         }
         /// <summary>
-        /// Intercepts WM_CLOSE so closing can be vetoed, and WM_RBUTTONUP so the menu is tagged
-        /// with this window before it opens.
+        /// Intercepts WM_RBUTTONUP so the menu is tagged with this window before it opens; WM_CLOSE
+        /// is left to the base form, which raises the closing events once and stays open if a
+        /// handler cancels.
         /// </summary>
         protected override void WndProc(ref Message m)
         {
             switch (m.Msg)
             {
-                case 0x0010:
-                    {
-                        // Raises FormClosing by hand with CloseReason.None; if a handler cancels,
-                        // the message is swallowed and the window stays open.
-                        FormClosingEventArgs closingEvent = new FormClosingEventArgs(CloseReason.None,false);
-                        this.OnFormClosing(closingEvent);
-                        if (closingEvent.Cancel)
-                        {
-                            return;
-                        }
-                        break;
-                    }
                 case 0x0205:
                     // Copies this window's Tag onto the menu so menu handlers can tell which
                     // floating window was clicked.

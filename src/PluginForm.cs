@@ -189,8 +189,8 @@ namespace SimTargetExecutor
 
         /// <summary>
         /// Returns the index just after the last tab of this page's sub-group, or the end of the
-        /// list if the group is absent or last. Example: groups [A, A, B] and a new A page gives 1,
-        /// so it is inserted between the two A tabs.
+        /// list if the group is absent or last. Example: groups [A, A, B] and a new A page gives 2,
+        /// so it is inserted after the two A tabs.
         /// </summary>
         private int AllTabsInsertionPointForThisSubGroup(TabPage page)
         {
@@ -206,9 +206,7 @@ namespace SimTargetExecutor
                 if (!isThisSubGroup)
                     if (finishedThisSubGroup)
                     {
-                        // The loop stops on the first foreign tab after the group, and this step
-                        // moves back one.
-                        index--;
+                        // The loop stops on the first foreign tab after the group.
                         break;
                     }
             }
@@ -281,9 +279,8 @@ namespace SimTargetExecutor
                             this.settingsTabControl.TabPages.Add(page);
                         }
                         item = new UiItemDetailsPage(inData, page, _simCoreHandleEventDelegate);
-                        // This adds a further Closing handler to the shared settings form on each
-                        // new item, so ToolsFormClosing may run more than once per close.
-                        _uiItemDetailsPageSettings.Form.Closing +=new System.ComponentModel.CancelEventHandler(ToolsFormClosing);
+                        // Closing the item's floating form only hides it.
+                        item.Form.Closing +=new System.ComponentModel.CancelEventHandler(ToolsFormClosing);
                         AddToAllTabs(item.Page);
                         this._allPages.Add(item.Page);
                         addedItem = true;
@@ -613,8 +610,9 @@ namespace SimTargetExecutor
         }
 
         /// <summary>
-        /// Returns true in every branch; an inactive page needs no deactivation, and an OK
-        /// deactivation is followed by a simulator-stop deactivation.
+        /// Returns false when the core does not answer an active page's deactivation with OK; an
+        /// inactive page needs no deactivation, and an OK deactivation is followed by a
+        /// simulator-stop deactivation.
         /// </summary>
         public static bool CloseConfirmingIfNecessary(uint eventId, string title, uint closeType)
         {
@@ -632,7 +630,7 @@ namespace SimTargetExecutor
                     catch (Exception) { }
                     return ret;
                 }
-                return true;
+                return ret;
             }
             return true;
         }
@@ -705,6 +703,8 @@ namespace SimTargetExecutor
                 // Set the window to floating or docked
                 if (page.Floating)
                 {
+                    // The handler is taken off first, so a form floated again keeps only one.
+                    page.Form.Closing -= new System.ComponentModel.CancelEventHandler(ToolsFormClosing);
                     page.Form.Closing +=new System.ComponentModel.CancelEventHandler(ToolsFormClosing);
                     ShowDisplayedTabs(null);
                     if (!page.Form.Visible)

@@ -74,6 +74,12 @@ namespace SimTargetExecutor.Tests
             Assert.Equal(new[] { "HandleEvent SIMCORE_EVT_UIITEM_INACTIVE 120 0", "HandleEvent SIMCORE_EVT_UIITEM_INACTIVE 120 1" }, Log().Skip(before).Take(2));
             Assert.StartsWith("HandleEvent SIMCORE_EVT_UIITEM_ACTIVE 121 ", Log().Last());
 
+            // A page that the core does not let go keeps the selection.
+            _core.Execute("answer 5");
+            settings.SelectedIndex = 0;
+            Assert.Equal(1, settings.SelectedIndex);
+            Assert.Equal("HandleEvent SIMCORE_EVT_UIITEM_INACTIVE 121 0", Log().Last());
+
             _core.Execute("remove 121");
             Assert.Equal(new[] { "Display" }, settings.TabPages.Cast<TabPage>().Select(p => p.Text));
         }
@@ -91,8 +97,11 @@ namespace SimTargetExecutor.Tests
             Assert.True(window.Visible);
             Assert.StartsWith("HandleEvent SIMCORE_EVT_UIITEM_ACTIVE 130 ", Log().Reverse().Skip(1).First());
 
+            int closing = 0;
+            window.FormClosing += delegate { closing++; };
             window.Close();
             Application.DoEvents();
+            Assert.Equal(1, closing);
             Assert.False(window.Visible);
             Assert.False(window.IsDisposed);
             Assert.Contains("Output", _form.AllPages.Select(p => p.Text));
