@@ -97,7 +97,7 @@ namespace SimTargetExecutor
                     int outLoadedBufferSize = 0;
                     byte[] outbuf = null;
                     remoteCall.GetInBuf(0, 0, ref outbuf, 0, ref outbufsize);
-                    int orientationLenghth = 0;
+                    int orientationLength = 0;
 
                     if (outbufsize > 0)
                     {
@@ -106,23 +106,23 @@ namespace SimTargetExecutor
                         remoteCall.GetInBuf(0, 0, ref outbuf, outLoadedBufferSize, ref outbufsize);
                         if (outbuf == null || outbuf.Length < 4)
                             return -1;
-                        orientationLenghth = BitConverter.ToInt32(outbuf, 0);
+                        orientationLength = BitConverter.ToInt32(outbuf, 0);
                     }
                     // A negative count is rejected; larger counts are capped at four, the number
                     // of orientations the host knows.
-                    if (orientationLenghth < 0)
+                    if (orientationLength < 0)
                         return -1;
-                    if (orientationLenghth > MAX_ORIENTATIONS)
-                        orientationLenghth = MAX_ORIENTATIONS;
+                    if (orientationLength > MAX_ORIENTATIONS)
+                        orientationLength = MAX_ORIENTATIONS;
                     //inputdata
                     int w = 0, h = 0;
-                    int[] ors = new int[orientationLenghth];
-                    _iHostDisplay.GetDisplayParameters(ref w, ref h, ref ors, orientationLenghth);
+                    int[] ors = new int[orientationLength];
+                    _iHostDisplay.GetDisplayParameters(ref w, ref h, ref ors, orientationLength);
                     //outputdata
                     remoteCall.PutBuffer(0, 0, BitConverter.GetBytes(w), 4, ref outbufsize);
                     remoteCall.PutBuffer(0, 4, BitConverter.GetBytes(h), 4, ref outbufsize);
-                    remoteCall.PutBuffer(0, 8, BitConverter.GetBytes(orientationLenghth), 4, ref outbufsize);
-                    for (int i = 0; i < orientationLenghth;i++ )
+                    remoteCall.PutBuffer(0, 8, BitConverter.GetBytes(orientationLength), 4, ref outbufsize);
+                    for (int i = 0; i < orientationLength;i++ )
                     {
                         remoteCall.PutBuffer(0, i * 4 + 12, BitConverter.GetBytes(ors[i]), 4, ref outbufsize);
                     }
