@@ -107,7 +107,7 @@ namespace SimTargetExecutor
 
             // Gives the core the properties panel's window handle; the skin and output parents are
             // passed as zero.
-            this.InitWindowHandle((IntPtr)IntPtr.Zero, _uiItemDetailsPageProperties.OuterPanel.Handle, (IntPtr)IntPtr.Zero); 
+            this.InitWindowHandle(IntPtr.Zero, _uiItemDetailsPageProperties.OuterPanel.Handle, IntPtr.Zero); 
             // Registration comes last so no callback can arrive before the detail pages exist.
             this.RegisterForSimulatorEvents();
         }
@@ -263,7 +263,6 @@ namespace SimTargetExecutor
 
             // If this is a new item, add it
             //增加新的事件
-            bool addedItem = false ;
             if (UiItemDetailsPage.FromEventId(inData.eventId)== null && (inData.state & (uint)UiItemState.BITMASK_ADDEDITEM) != 0)
             {
                 UiItemDetailsPage item = null;
@@ -283,7 +282,6 @@ namespace SimTargetExecutor
                         item.Form.Closing +=new System.ComponentModel.CancelEventHandler(ToolsFormClosing);
                         AddToAllTabs(item.Page);
                         this._allPages.Add(item.Page);
-                        addedItem = true;
                         break;
 
     
@@ -369,7 +367,7 @@ namespace SimTargetExecutor
         #region On Final App End Event
 
         /// <summary>
-        /// On Final Application端事件
+        /// On Final Application End event
         /// </summary>
         private uint OnFinalAppEndEvent(uint dwEventType, uint dwUserData, uint dwId, uint[] pInData, uint sizeInData, ref uint pOutData, uint sizeOutData)
         {
@@ -415,11 +413,11 @@ namespace SimTargetExecutor
 
             // The input size is the element count times one marshalled element's size.
             uint sizeIData = (uint)(cmds.Length * Marshal.SizeOf(cmds[0]));
-            uint sizeOData = (uint)0;
+            uint sizeOData = 0;
 
-            return _simCoreHandleSimEventDelegate((uint)0,
+            return _simCoreHandleSimEventDelegate(0,
                 (uint)EventId.SIMCORE_EVT_SIM_ALL_CMDS,
-                (uint)0,
+                0,
                 cmds,
                 sizeIData,
                 ref sizeOData,
@@ -504,8 +502,7 @@ namespace SimTargetExecutor
                     if (UiItemDetailsPage.LastSettingsPage != e.TabPage)  
                     {
                         UiItemDetailsPage last = UiItemDetailsPage.FromTabPage(UiItemDetailsPage.LastSettingsPage);
-                        UiItemDetailsPage tempLastPage = last;
-                        if (last != null && CloseSettingsConfirmingIfNecessary(tempLastPage.EventId, tempLastPage.Page.Text) == false)
+                        if (last != null && CloseSettingsConfirmingIfNecessary(last.EventId, last.Page.Text) == false)
                         {
                             settingsTabControl.SelectTab(UiItemDetailsPage.LastSettingsPage);
                             return;
@@ -617,7 +614,7 @@ namespace SimTargetExecutor
         public static bool CloseConfirmingIfNecessary(uint eventId, string title, uint closeType)
         {
            UiItemDetailsPage page = UiItemDetailsPage.FromEventId(eventId);
-            bool ret = !UiItemDetailsPage.FromEventId(eventId).Active;
+            bool ret = !page.Active;
             if (!ret)
             {
                 if ((uint)SimCoreResultType.SIMCORE_DEACTIVATE_OK == page.Deactivate(closeType))  
@@ -670,11 +667,11 @@ namespace SimTargetExecutor
             {
                 if (button.Name == windowName)
                 {
-                    uint sizeIData = (uint)0;
-                    uint sizeOData = (uint)0;
-                    _simCoreHandleEventDelegate((uint)0,
-                        (uint)button.EventId,
-                        (uint)0,
+                    uint sizeIData = 0;
+                    uint sizeOData = 0;
+                    _simCoreHandleEventDelegate(0,
+                        button.EventId,
+                        0,
                         null,
                         sizeIData,
                         null,
