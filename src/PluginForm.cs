@@ -627,7 +627,7 @@ namespace SimTargetExecutor
                     catch (Exception) { }
                     return ret;
                 }
-                return ret;
+                return false;
             }
             return true;
         }
